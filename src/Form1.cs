@@ -195,7 +195,7 @@ namespace NETSecurity
 				string[] deleteURLs = cgURL.ToString().Split(Convert.ToChar(","));
 				for (int i=0; i < deleteURLs.Length; i++)
 				{
-					foreach (CodeGroup childCG in machinePolicyLevel.RootCodeGroup.Children)
+					foreach (CodeGroup childCG in new ArrayList(machinePolicyLevel.RootCodeGroup.Children))
 					{
 						if (childCG.MembershipCondition.ToString() == "Url - http://" + deleteURLs[i].ToString() + "/*")
 						{
@@ -317,6 +317,7 @@ namespace NETSecurity
 				// Read the contents of the response
 				Stream xmlFileToRead = res.GetResponseStream();
 				xmlDataSet.ReadXml(xmlFileToRead, XmlReadMode.InferSchema);
+				res.Close();
 				populateListBox();
 			}
 			catch (Exception e)
