@@ -22,6 +22,7 @@ namespace NETSecurity
 		private string proxyUsername;
 		private string proxyPassword;
 		private bool useProxy=false;
+		private bool proxyPrompted=false;
 
 		private System.Windows.Forms.Label lblInfo;
 		private System.Windows.Forms.Button button1;
@@ -56,7 +57,7 @@ namespace NETSecurity
 			if (!GetMachinePolicyLevel())
 			{
 				MessageBox.Show("Could not find the machine policy group!!! This is a standard .NET policy group that should ALWAYS be there. Without that, .NET security cannot be set up properly.");
-				Application.Exit();
+				Environment.Exit(1);
 			}
 			
 		}
@@ -71,6 +72,9 @@ namespace NETSecurity
 
 			if (myKey != null)
 			{
+				useProxy=false;
+				proxyUsername=null;
+				proxyPassword=null;
 				if (myKey.GetValue("UseProxy") != null)
 				{
 					if (myKey.GetValue("UseProxy").ToString() == "yes")
@@ -100,9 +104,10 @@ namespace NETSecurity
 				// load internet explorer info from registry
 				ie = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings");
 
-				if (!useProxy && ie.GetValue("ProxyEnable").ToString() != "0")
+				if (!useProxy && !proxyPrompted && ie != null && ie.GetValue("ProxyEnable", 0).ToString() != "0")
 				{
 					//pop dialog for setting up proxy information
+					proxyPrompted=true;
 					MessageBox.Show("   You appear to have a proxy enabled in Internet Explorer, but have not yet set the SYTARO Viewing System up with your proxy information. You will now have the opportunity to do so.\n   This program requires Internet access so that it can download a list of planrooms and the information required to set up .NET security for them. The viewer itself will also use this proxy information to access the Internet.");
 					DoProxySetup();
 				}
@@ -319,6 +324,7 @@ namespace NETSecurity
 				xmlDataSet.ReadXml(xmlFileToRead, XmlReadMode.InferSchema);
 				res.Close();
 				populateListBox();
+				button1.Enabled = true;
 			}
 			catch (Exception e)
 			{
@@ -327,6 +333,8 @@ namespace NETSecurity
 				{
 					errorTemp += "\n\nThis means the program was unable to connect to the file on the web that contains the current information on planrooms and their security information. Is your computer connected to the Internet right now? Is there a proxy server configured and operating properly (if so, click on the Proxy menu above and select Setup)? Do you have a firewall that is preventing this program from accessing the Internet? Please check into these possibilities. You may also call your planroom for further assistance.";
 				}
+				checkedListBox1.Items.Clear();
+				button1.Enabled = false;
 				MessageBox.Show(errorTemp);
 				return;
 			}
@@ -343,6 +351,7 @@ namespace NETSecurity
 			ps.StartPosition = FormStartPosition.CenterParent;
 			ps.ShowDialog();
 			ps.Refresh();
+			ps.Dispose();
 			// reload registry stuff
 			LoadReg();
 			getSiteList();
@@ -599,6 +608,7 @@ namespace NETSecurity
 			Splash splashForm = new Splash();
 			splashForm.ShowDialog();
 			splashForm.Refresh();
+			splashForm.Dispose();
 		}
 
 		private void btnReset_Click(object sender, System.EventArgs e)

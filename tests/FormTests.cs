@@ -46,6 +46,8 @@ namespace NETSecurity.Tests
 
 		CheckedListBox List { get { return Field<CheckedListBox>(form, "checkedListBox1"); } }
 
+		Button MakeChanges { get { return Field<Button>(form, "button1"); } }
+
 		bool[] Checks { get { return Enumerable.Range(0, List.Items.Count).Select(List.GetItemChecked).ToArray(); } }
 
 		IEnumerable<string> Urls { get { return Root.Children.Cast<CodeGroup>().Select(g => ((UrlMembershipCondition)g.MembershipCondition).Url); } }
@@ -75,6 +77,16 @@ namespace NETSecurity.Tests
 		List<string> Run(string handler, Action<Form> onDialog = null)
 		{
 			return Answer(() => Call(handler, null, EventArgs.Empty), onDialog);
+		}
+
+		// Proxy > Setup, saving the given port
+		List<string> SetUpProxyPort(string port)
+		{
+			return Run("menuItem2_Click", dialog =>
+			{
+				Field<TextBox>(dialog, "txtPort").Text = port;
+				Field<Button>(dialog, "btnOK").PerformClick();
+			});
 		}
 
 		static string ClosedPort()
@@ -119,11 +131,19 @@ namespace NETSecurity.Tests
 		}
 
 		[Fact]
-		public void DownloadFailureIsReportedAndProgramStaysOpen()
+		public void DownloadFailureIsReportedAndLeavesNothingToChange()
 		{
-			Registry.LocalMachine.CreateSubKey(ViewerKey).SetValue("ProxyPort", ClosedPort());
+			string closed = ClosedPort();
+			Registry.LocalMachine.CreateSubKey(ViewerKey).SetValue("ProxyPort", closed);
 			var messages = Answer(form.Show);
 			Assert.StartsWith("Error loading planroom XML file.", Assert.Single(messages));
+			Assert.Empty(Answer(MakeChanges.PerformClick));
+			Assert.Empty(SetUpProxyPort(Port));
+			Assert.True(MakeChanges.Enabled);
+			// a failed reload empties the list along with its rows
+			Assert.StartsWith("Error loading planroom XML file.", Assert.Single(SetUpProxyPort(closed)));
+			Assert.Empty(List.Items);
+			Assert.Empty(Answer(MakeChanges.PerformClick));
 			Assert.True(form.Visible);
 			form.Close();
 		}
@@ -175,6 +195,11 @@ namespace NETSecurity.Tests
 		public void InternetExplorerProxyWithoutViewerProxyAsksForOne()
 		{
 			Registry.LocalMachine.CreateSubKey(ViewerKey).SetValue("UseProxy", "no");
+			// without the browser's setting or its key there is nothing to ask
+			Registry.CurrentUser.CreateSubKey(IEKey).DeleteValue("ProxyEnable");
+			Assert.Empty(Answer(() => Call("LoadReg")));
+			Registry.CurrentUser.DeleteSubKeyTree(IEKey);
+			Assert.Empty(Answer(() => Call("LoadReg")));
 			Registry.CurrentUser.CreateSubKey(IEKey).SetValue("ProxyEnable", 1);
 			var messages = Answer(form.Show, dialog =>
 			{
@@ -184,6 +209,22 @@ namespace NETSecurity.Tests
 			Assert.Contains("You appear to have a proxy enabled in Internet Explorer", Assert.Single(messages));
 			Assert.Equal(3, List.Items.Count);
 			form.Close();
+		}
+
+		[Fact]
+		public void DecliningTheProxyPromptEndsIt()
+		{
+			Registry.LocalMachine.CreateSubKey(ViewerKey).SetValue("UseProxy", "no");
+			Registry.CurrentUser.CreateSubKey(IEKey).SetValue("ProxyEnable", 1);
+			int dialogs = 0;
+			var messages = Answer(() => Call("LoadReg"), dialog =>
+			{
+				// a second dialog means the prompt came back: end it by saving a proxy
+				Field<CheckBox>(dialog, "chkUseProxy").Checked = ++dialogs > 1;
+				Field<Button>(dialog, dialogs > 1 ? "btnOK" : "btnCancel").PerformClick();
+			});
+			Assert.Single(messages, m => m.Contains("You appear to have a proxy enabled"));
+			Assert.Equal(1, dialogs);
 		}
 
 		[Fact]
