@@ -171,16 +171,16 @@ namespace NETSecurity
 
 		private bool AddCodeGroup(string cgName, string cgCity, string cgState, string cgURLs)
 		{
-			string[] cgURLsArray = cgURLs.ToString().Split(Convert.ToChar(","));
+			string[] cgURLsArray = cgURLs.Split(',');
 			try 
 			{
 				for (int i=0; i<cgURLsArray.Length; i++)
 				{
-					IMembershipCondition mcArbiterSite = new UrlMembershipCondition("http://" + cgURLsArray[i].ToString() + "/*");
+					IMembershipCondition mcArbiterSite = new UrlMembershipCondition("http://" + cgURLsArray[i] + "/*");
 					PolicyStatement policyArbiterSite = new PolicyStatement(permSet1);
 					CodeGroup cgArbiterSite = new UnionCodeGroup(mcArbiterSite, policyArbiterSite);
-					cgArbiterSite.Description = "This codegroup permits the SYTARO Viewing System to be run on your computer by " + cgName + " (" + cgCity + ", " + cgState + ") for the URL " + cgURLsArray[i].ToString() + ". If this is removed, the viewer will no longer be able to work with the site!";
-					cgArbiterSite.Name = cgName + " - " + cgURLsArray[i].ToString();
+					cgArbiterSite.Description = "This codegroup permits the SYTARO Viewing System to be run on your computer by " + cgName + " (" + cgCity + ", " + cgState + ") for the URL " + cgURLsArray[i] + ". If this is removed, the viewer will no longer be able to work with the site!";
+					cgArbiterSite.Name = cgName + " - " + cgURLsArray[i];
 					machinePolicyLevel.RootCodeGroup.AddChild(cgArbiterSite);
 				}
 				SecurityManager.SavePolicy();
@@ -197,12 +197,12 @@ namespace NETSecurity
 		{
 			try
 			{
-				string[] deleteURLs = cgURL.ToString().Split(Convert.ToChar(","));
+				string[] deleteURLs = cgURL.Split(',');
 				for (int i=0; i < deleteURLs.Length; i++)
 				{
 					foreach (CodeGroup childCG in new ArrayList(machinePolicyLevel.RootCodeGroup.Children))
 					{
-						if (childCG.MembershipCondition.ToString() == "Url - http://" + deleteURLs[i].ToString() + "/*")
+						if (childCG.MembershipCondition.ToString() == "Url - http://" + deleteURLs[i] + "/*")
 						{
 							machinePolicyLevel.RootCodeGroup.RemoveChild(childCG);
 						}
@@ -222,7 +222,7 @@ namespace NETSecurity
 		{
 			foreach (CodeGroup childCG in machinePolicyLevel.RootCodeGroup.Children)
 			{
-				if (childCG.MembershipCondition.ToString() == "Url - http://" + cgURL.ToString() + "/*")
+				if (childCG.MembershipCondition.ToString() == "Url - http://" + cgURL + "/*")
 				{
 					ivsCodeGroup = childCG;
 					return true;
@@ -233,12 +233,12 @@ namespace NETSecurity
 
 		private bool FindAnyCodeGroup(string cgURL)
 		{
-			string[] searchURLs = cgURL.ToString().Split(Convert.ToChar(","));
+			string[] searchURLs = cgURL.Split(',');
 			for (int i=0; i < searchURLs.Length; i++)
 			{
 				foreach (CodeGroup childCG in machinePolicyLevel.RootCodeGroup.Children)
 				{
-					if (childCG.MembershipCondition.ToString() == "Url - http://" + searchURLs[i].ToString() + "/*")
+					if (childCG.MembershipCondition.ToString() == "Url - http://" + searchURLs[i] + "/*")
 					{
 						return true;
 					}
